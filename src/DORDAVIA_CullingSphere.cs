@@ -221,7 +221,7 @@ public class DORDAVIA_CullingSphere : MonoBehaviour
 
                     // The object is switched off only once its fade manager reports it invisible,
                     // so the fade-out can finish first.
-                    if (disableGameObject && enableFading)
+                    if (disableGameObject)
                     {
                         if (!fadeManager.isVisible)
                         {

@@ -1,0 +1,6 @@
+public enum VehicleType
+{
+    Car,
+    Bus,
+    Truck
+}
