@@ -39,8 +39,11 @@ public class GamePlayTests : EngineTest
         Assert.All(loader.Levels.Concat(loader.Objectives), o => Assert.True(o));
     }
 
-    OnTriggerCoinsOffering Coin(ReadTotalCoins total)
+    // A coin trigger with its sound, its visual child and the coins text it adds to.
+    static OnTriggerCoinsOffering Coin()
     {
+        ReadTotalCoins total = Add<ReadTotalCoins>("Total");
+        total.coinsTXT = Add<Text>("CoinsText");
         OnTriggerCoinsOffering coin = Add<OnTriggerCoinsOffering>("Coin");
         coin.ReadTotalCoinsScript = total;
         coin.gameObject.AddComponent<AudioSource>().enabled = false;
@@ -52,9 +55,8 @@ public class GamePlayTests : EngineTest
     public void PlayerCollectsACoin()
     {
         PlayerPrefs.SetInt("Coins", 500);
-        ReadTotalCoins total = Add<ReadTotalCoins>("Total");
-        total.coinsTXT = Add<Text>("CoinsText");
-        OnTriggerCoinsOffering coin = Coin(total);
+        OnTriggerCoinsOffering coin = Coin();
+        ReadTotalCoins total = coin.ReadTotalCoinsScript;
         GameObject model = coin.transform.GetChild(0).gameObject;
         Host.Frame(0.02f);
         Assert.Equal(" 500", total.coinsTXT.text);
@@ -71,14 +73,22 @@ public class GamePlayTests : EngineTest
         Assert.False(model);
     }
 
-    [Fact]
-    public void ParkingTriggerMovesTheViewTwoCamerasOn()
+    // A parking trigger whose CameraManager has three cameras, the first one on.
+    static ParkingCam Parking()
     {
         CameraManager manager = Add<CameraManager>("Cameras");
         manager.Cameras = new[] { Add<Camera>("Camera0"), Add<Camera>("Camera1"), Add<Camera>("Camera2") };
         manager.Cameras[1].enabled = manager.Cameras[2].enabled = false;
         ParkingCam parking = Add<ParkingCam>("Parking");
         parking.CameraManagerScript = manager;
+        return parking;
+    }
+
+    [Fact]
+    public void ParkingTriggerMovesTheViewTwoCamerasOn()
+    {
+        ParkingCam parking = Parking();
+        CameraManager manager = parking.CameraManagerScript;
 
         Host.Enter(parking.gameObject, Player());
         Host.Frame(0.02f);
@@ -91,13 +101,9 @@ public class GamePlayTests : EngineTest
     [Fact]
     public void OtherCollidersChangeNothing()
     {
-        ReadTotalCoins total = Add<ReadTotalCoins>("Total");
-        total.coinsTXT = Add<Text>("CoinsText");
-        OnTriggerCoinsOffering coin = Coin(total);
-        CameraManager manager = Add<CameraManager>("Cameras");
-        manager.Cameras = new[] { Add<Camera>("Camera0"), Add<Camera>("Camera1") };
-        ParkingCam parking = Add<ParkingCam>("Parking");
-        parking.CameraManagerScript = manager;
+        OnTriggerCoinsOffering coin = Coin();
+        ParkingCam parking = Parking();
+        CameraManager manager = parking.CameraManagerScript;
         GameObject other = Add<Collider>("Other").gameObject;
 
         Host.Enter(coin.gameObject, other);

@@ -15,6 +15,15 @@ public class SceneFlowTests : EngineTest
         Host.Frame(0.02f);
     }
 
+    // The loading scene opens in the next frame, and its Start opens the scene asked for.
+    static void OpensThroughTheLoadingScene(string scene)
+    {
+        Host.Frame(0.02f);
+        Assert.Equal("PELSALIAInGameLoading", Application.loadedLevelName);
+        Host.Frame(0.02f);
+        Assert.Equal(scene, Application.loadedLevelName);
+    }
+
     [Fact]
     public void SplashOpensItsSceneAfterTheAnimationAndNotBefore()
     {
@@ -31,10 +40,7 @@ public class SceneFlowTests : EngineTest
     {
         Host.Scenes["PELSALIAInGameLoading"] = () => Add<PELSALIAInGameLoading>("Loading");
         PELSALIAApplication.LoadLevel("LevelSelection");
-        Host.Frame(0.02f);
-        Assert.Equal("PELSALIAInGameLoading", Application.loadedLevelName);
-        Host.Frame(0.02f);
-        Assert.Equal("LevelSelection", Application.loadedLevelName);
+        OpensThroughTheLoadingScene("LevelSelection");
     }
 
     [Fact]
@@ -46,16 +52,10 @@ public class SceneFlowTests : EngineTest
         Open("MainMenu");
 
         Find<MainMenuHandler>().LoadAdsTestSceneWithLoadingScreen();
-        Host.Frame(0.02f);
-        Assert.Equal("PELSALIAInGameLoading", Application.loadedLevelName);
-        Host.Frame(0.02f);
-        Assert.Equal("AdsTestScene", Application.loadedLevelName);
+        OpensThroughTheLoadingScene("AdsTestScene");
 
         Find<AdsTestSceneHandler>().BackButtonPressed();
-        Host.Frame(0.02f);
-        Assert.Equal("PELSALIAInGameLoading", Application.loadedLevelName);
-        Host.Frame(0.02f);
-        Assert.Equal("MainMenu", Application.loadedLevelName);
+        OpensThroughTheLoadingScene("MainMenu");
     }
 
     [Fact]
