@@ -16,6 +16,7 @@ public class DORDAVIA_CullingBox2D : MonoBehaviour
 	public bool disableGameObject;
 	SpriteRenderer[] children;
 	HashSet<SpriteRenderer> renderObjects;
+	Dictionary<SpriteRenderer, Bounds> relativeBounds = new Dictionary<SpriteRenderer, Bounds>();
 	Transform thisTransform;
 	Camera camera2D;
 	Plane[] frustumPlanes;
@@ -100,9 +101,18 @@ public class DORDAVIA_CullingBox2D : MonoBehaviour
 			{
 				DORDAVIA_FadeManager fadeManager = renderer.GetComponent<DORDAVIA_FadeManager>();
 
+				// A deactivated object reports empty bounds at the origin, so its bounds are kept from
+				// while it was active, relative to its position.
+				if(renderer.gameObject.activeInHierarchy || !relativeBounds.ContainsKey(renderer))
+				{
+					relativeBounds[renderer] = new Bounds(renderer.bounds.center - renderer.transform.position, renderer.bounds.size);
+				}
+
+				Bounds bounds = new Bounds(renderer.transform.position + relativeBounds[renderer].center, relativeBounds[renderer].size);
+
 				// Bounds are tested against all six planes, so the near and far clip distances
 				// cull too, not just the screen edges.
-				if(GeometryUtility.TestPlanesAABB(frustumPlanes, renderer.bounds))
+				if(GeometryUtility.TestPlanesAABB(frustumPlanes, bounds))
 				{
 					if(disableGameObject)
 					{

@@ -7,6 +7,7 @@ public class DORDAVIA_CullingSphere : MonoBehaviour
 
     private Renderer[] children;
     private HashSet<Renderer> renderObjects;
+    private Dictionary<Renderer, Bounds> relativeBounds = new Dictionary<Renderer, Bounds>();
     private Transform thisTransform;
     private Camera mainCamera;
 
@@ -178,18 +179,27 @@ public class DORDAVIA_CullingSphere : MonoBehaviour
             {
                 DORDAVIA_FadeManager fadeManager = r.GetComponent<DORDAVIA_FadeManager>();
 
-                visibleCam = TestPlanesAABB(frustumPlanes, r.bounds);
+                // A deactivated object reports empty bounds at the origin, so its bounds are kept from
+                // while it was active, relative to its position.
+                if (r.gameObject.activeInHierarchy || !relativeBounds.ContainsKey(r))
+                {
+                    relativeBounds[r] = new Bounds(r.bounds.center - r.transform.position, r.bounds.size);
+                }
+
+                Bounds bounds = new Bounds(r.transform.position + relativeBounds[r].center, relativeBounds[r].size);
+
+                visibleCam = TestPlanesAABB(frustumPlanes, bounds);
 
 
                 if (useOrthoCamera)
                 {
-                    visibleOrthoCam = TestPlanesAABB(frustumPlanesOrtho, r.bounds);
+                    visibleOrthoCam = TestPlanesAABB(frustumPlanesOrtho, bounds);
                 }
 
 
                 // SqrDistance is 0 when the point is inside the bounds. Anything inside the ortho
                 // frustum counts as visible at any distance.
-                if ((r.bounds.SqrDistance(activeCamera.transform.position + offset) < sqrRadius && visibleCam) ||
+                if ((bounds.SqrDistance(activeCamera.transform.position + offset) < sqrRadius && visibleCam) ||
                     visibleOrthoCam)
                 {
                     if (disableGameObject)
@@ -344,6 +354,8 @@ public class DORDAVIA_CullingSphere : MonoBehaviour
     {
         if (useAdditionalCameras)
         {
+            activeCameraID = cameraID;
+
             if (activeCameraID > additionalCamera.Count - 1)
             {
                 activeCameraID = -1;

@@ -16,6 +16,7 @@ public class DORDAVIA_CullingSphere2D : MonoBehaviour
 	public bool disableGameObject;
 	SpriteRenderer[] children;
 	HashSet<SpriteRenderer> renderObjects;
+	Dictionary<SpriteRenderer, Bounds> relativeBounds = new Dictionary<SpriteRenderer, Bounds>();
 	Transform thisTransform;
 	Camera camera2D;
 	Plane[] frustumPlanes;
@@ -101,9 +102,18 @@ public class DORDAVIA_CullingSphere2D : MonoBehaviour
 			{
 				DORDAVIA_FadeManager fadeManager = renderer.GetComponent<DORDAVIA_FadeManager>();
 
+				// A deactivated object reports empty bounds at the origin, so its bounds are kept from
+				// while it was active, relative to its position.
+				if(renderer.gameObject.activeInHierarchy || !relativeBounds.ContainsKey(renderer))
+				{
+					relativeBounds[renderer] = new Bounds(renderer.bounds.center - renderer.transform.position, renderer.bounds.size);
+				}
+
+				Bounds bounds = new Bounds(renderer.transform.position + relativeBounds[renderer].center, relativeBounds[renderer].size);
+
 				// Both tests must pass: SqrDistance is zero inside the bounds, and comparing
 				// squares avoids a square root, e.g. radius 30 gives a limit of 900.
-				if(renderer.bounds.SqrDistance(thisTransform.position) < cullingRadius * cullingRadius && GeometryUtility.TestPlanesAABB(frustumPlanes, renderer.bounds))
+				if(bounds.SqrDistance(thisTransform.position) < cullingRadius * cullingRadius && GeometryUtility.TestPlanesAABB(frustumPlanes, bounds))
 				{
 					if(disableGameObject)
 					{

@@ -165,6 +165,9 @@ public class CullingTests : EngineTest
         Assert.Equal(-1, culling.GetActiveCameraID());
         Assert.Same(main, culling.GetActiveCamera());
         Assert.Equal(new[] { true, false, false, false, false }, cameras.Select(c => c.enabled));
+        culling.SetActiveCamera(0);
+        Assert.Same(extra[0], culling.GetActiveCamera());
+        Assert.Equal(new[] { false, true, true, false, false }, cameras.Select(c => c.enabled));
     }
 
     [Fact]
@@ -178,6 +181,7 @@ public class CullingTests : EngineTest
         DORDAVIA_CullingSphere2D culling = player.AddComponent<DORDAVIA_CullingSphere2D>();
         culling.parentRootTransform = root;
         culling.enableFading = false;
+        culling.disableGameObject = true;
 
         Host.Frame(0.02f);
         Assert.Equal(new[] { true, false, false }, Shown(near, far, beside));

@@ -39,7 +39,8 @@ namespace UnityEngine
         // The size of the box that bounds it, around its transform's position.
         public Vector3 size = Vector3.one;
 
-        public Bounds bounds { get { return new Bounds(transform.position, size); } }
+        // As in the engine, an inactive object's renderer reports empty bounds at the origin.
+        public Bounds bounds { get { return gameObject.activeInHierarchy ? new Bounds(transform.position, size) : new Bounds(); } }
     }
 
     public class SpriteRenderer : Renderer
